@@ -258,6 +258,31 @@ namespace porecovery
 			this.Refresh();
 		}
 
+		private void pbxRecoveryDrive_MouseLeave(object sender, System.EventArgs e)
+		{
+			clearActiveTask();
+		}
+
+		private void pbxRecoveryFile_MouseLeave(object sender, System.EventArgs e)
+		{
+			clearActiveTask();
+		}
+
+		private void pbxDiskImage_MouseLeave(object sender, System.EventArgs e)
+		{
+			clearActiveTask();
+		}
+
+		/// <summary>
+		/// Undoes a task's MouseEnter: the default description and no frame.
+		/// </summary>
+		private void clearActiveTask()
+		{
+			lblDesc.Text = m_strDesc;
+			m_activerect = System.Drawing.Rectangle.Empty;
+			this.Refresh();
+		}
+
 		private void Startup_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
 		{
 			try

@@ -19,6 +19,8 @@ namespace fendato
 
         const uint GENERIC_READ = 0x80000000; 
         const uint OPEN_EXISTING = 0x00000003; 
+        const uint FILE_SHARE_READ = 0x00000001;
+        const uint FILE_SHARE_WRITE = 0x00000002;
 		
 		/// <summary>
 		/// This holds the Win32 handle as an int, matching the int-returning CreateFile import.
@@ -93,6 +95,49 @@ namespace fendato
         public bool getInteruped()
         {
             return m_bInterupted;
+        }
+
+        /// <summary>
+        /// Copies the disk into a new file strImgName, lStepSize bytes a read, until lDiskSize
+        /// bytes or the end of the disk. Returns the bytes written, or -1 once interrupted.
+        /// </summary>
+        public unsafe long Read(string strImgName, long lDiskSize, long lStepSize)
+        {
+            long lWritten = 0;
+            byte[] buffer = new byte[lStepSize];
+            try
+            {
+                handle = CreateFile(@"\\.\" + m_FileName, GENERIC_READ, FILE_SHARE_READ | FILE_SHARE_WRITE, 0, OPEN_EXISTING, 0, 0);
+                if (-1 == handle)
+                {
+                    throw new UserExceptions.UserExceptions("FileRead.Read", "Cannot open the disk " + m_FileName + " (error " + GetLastError() + ").", 9);
+                }
+                m_Writer = new BinaryWriter(new FileStream(strImgName, FileMode.Create, FileAccess.Write));
+                while (lWritten < lDiskSize && !m_bInterupted)
+                {
+                    int iRead = 0;
+                    int iToRead = (int)Math.Min(lStepSize, lDiskSize - lWritten);
+                    fixed (byte* pBuffer = buffer)
+                    {
+                        if (!ReadFile(handle, pBuffer, iToRead, &iRead, 0) || 0 == iRead)
+                        {
+                            break;
+                        }
+                    }
+                    m_Writer.Write(buffer, 0, iRead);
+                    lWritten += iRead;
+                    OnFileReadOneStepEvent((int)(lWritten * 100 / lDiskSize));
+                }
+            }
+            finally
+            {
+                if (m_Writer != null)
+                {
+                    m_Writer.Close();
+                }
+                closeReadFile();
+            }
+            return m_bInterupted ? -1 : lWritten;
         }
 
         public void closeReadFile() 

@@ -4,7 +4,6 @@ using System.IO;
 using System.Windows.Forms;
 using System.Runtime.InteropServices; 
 using UserExceptions;
-using PO_OverAll;
 
 namespace fendato
 {
@@ -257,7 +256,7 @@ namespace fendato
 			for(int i =0; i < drives.Length;i ++)
 			{
 								
-				string s2 = drives[i].Substring(0,2);
+				string s2 = drives[i].TrimEnd('\\');
 				int dd = GetDriveType(s2);
 
 				int iErrCode = GetLastError();

@@ -5,7 +5,6 @@ using System.IO;
 using System.Windows.Forms;
 using System.Collections;
 using UserExceptions;
-using PO_OverAll;
 
 namespace fendato
 {
