@@ -357,7 +357,7 @@ namespace fendato
                                 iTemp = getFATValue(i, cGoodFat);
                                 if (0 == iTemp)
                                 {
-                                    break;
+                                    continue;
                                 }
                             }
                             catch
