@@ -166,7 +166,7 @@ namespace torveren
             pbxMain.Image = oMyImage;
         }
 
-        private void addWaterMark(Image img)
+        internal static void addWaterMark(Image img)
         {
             string strMsg1ImageIsForDemo = "DranoRen Recovery Demo";
             string strMsg2VisitUs = "This image was recovered by DranoRen Recovery.";
