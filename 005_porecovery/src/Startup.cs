@@ -280,7 +280,12 @@ namespace porecovery
 		{
 			lblDesc.Text = m_strDesc;
 			m_activerect = System.Drawing.Rectangle.Empty;
-			this.Refresh();
+			// A task's Click hides the form before the pointer leaves; Mono would show a hidden
+			// form again on Refresh.
+			if (this.Visible)
+			{
+				this.Refresh();
+			}
 		}
 
 		private void Startup_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
