@@ -1,0 +1,154 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Runtime.Serialization;
+using System.Windows.Forms;
+using torveren;
+using Xunit;
+
+namespace porecovery.Tests
+{
+    public class PictureViewTests : IDisposable
+    {
+        private readonly TestImages images = new TestImages();
+
+        public void Dispose()
+        {
+            images.Dispose();
+        }
+
+        private static PropertyItem Item(short type, params byte[] value)
+        {
+            PropertyItem item = (PropertyItem)FormatterServices.GetUninitializedObject(typeof(PropertyItem));
+            item.Type = type;
+            item.Len = value.Length;
+            item.Value = value;
+            return item;
+        }
+
+        [Fact]
+        public void PropertyValuesAreFormattedByTheirTagType()
+        {
+            PropertyItemFormat format = new PropertyItemFormat();
+
+            Assert.Equal("0A-FF", format.FormatValue(Item(1, 0x0A, 0xFF)));
+            Assert.Equal("Canon", format.FormatValue(Item(2, (byte)'C', (byte)'a', (byte)'n', (byte)'o', (byte)'n', 0)));
+            Assert.Equal("1 2 3", format.FormatValue(Item(3, 1, 0, 2, 0, 3, 0)));
+            Assert.Equal("1 4294967295", format.FormatValue(Item(4, 1, 0, 0, 0, 0xFF, 0xFF, 0xFF, 0xFF)));
+            Assert.Equal("0.33333 5.0 0.0", format.FormatValue(Item(5, 1, 0, 0, 0, 3, 0, 0, 0, 5, 0, 0, 0, 1, 0, 0, 0, 7, 0, 0, 0, 0, 0, 0, 0)));
+            Assert.Equal("30-32", format.FormatValue(Item(7, 0x30, 0x32)));
+            Assert.Equal("-1", format.FormatValue(Item(9, 0xFF, 0xFF, 0xFF, 0xFF)));
+            Assert.Equal("-0.5", format.FormatValue(Item(10, 0xFF, 0xFF, 0xFF, 0xFF, 2, 0, 0, 0)));
+            Assert.Equal("", format.FormatValue(Item(6, 1)));
+            Assert.Equal("", format.FormatValue(null));
+        }
+
+        [Fact]
+        public void PropertyNamesAndCodedValuesAreLookedUpById()
+        {
+            PropertyItemFormat format = new PropertyItemFormat();
+            string name = "", value = "6";
+            Assert.True(format.getPropertyNameByID(0x0112, ref name, ref value));
+            Assert.Equal("Orientation", name);
+            Assert.Equal("right top", value);
+
+            value = "n";
+            Assert.True(format.getPropertyNameByID(0x0001, ref name, ref value));
+            Assert.Equal("GPSLatitudeRef", name);
+            Assert.Equal("reserved", value);
+
+            value = "1/250";
+            Assert.True(format.getPropertyNameByID(0x829A, ref name, ref value));
+            Assert.Equal("FNumber", name);
+            Assert.Equal("1/250", value);
+
+            name = "kept";
+            Assert.False(format.getPropertyNameByID(0x7777, ref name, ref value));
+            Assert.Equal("kept", name);
+        }
+
+        [Fact]
+        public void FractionsPrintInLowestTermsWithTheSignOnTheNumerator()
+        {
+            Assert.Equal("-3/2", new Fraction(6, -4).ToString());
+            Assert.Equal("-3/2", new Fraction(-6, 4).ToString());
+            Assert.Equal("3/2", new Fraction(-6, -4).ToString());
+            Assert.Equal("2", new Fraction(4, 2).ToString());
+            Assert.Equal("0", new Fraction(0, 5).ToString());
+            Assert.Equal("5", new Fraction(5, 0).ToString());
+            Assert.Equal("1/3", new UFraction(5, 15).ToString());
+            Assert.Equal("7", new UFraction(7, 0).ToString());
+            Assert.Equal("0", new UFraction(0, 9).ToString());
+        }
+
+        private static int WhitePixels(Image image)
+        {
+            int count = 0;
+            using (Bitmap bitmap = new Bitmap(image))
+                for (int y = 0; y < bitmap.Height; y++)
+                    for (int x = 0; x < bitmap.Width; x++)
+                        if (bitmap.GetPixel(x, y).GetBrightness() > 0.9f)
+                            count++;
+            return count;
+        }
+
+        private static int WhitePixelsAfterEnlarging(bool licensed, object tag)
+        {
+            Bitmap picture = new Bitmap(400, 300, PixelFormat.Format24bppRgb);
+            using (Graphics graphics = Graphics.FromImage(picture))
+                graphics.Clear(Color.DarkBlue);
+            using (ImageEnlarge enlarge = new ImageEnlarge())
+            {
+                enlarge.m_bLicensedKey = licensed;
+                enlarge.Tag = tag;
+                enlarge.loadImage(picture);
+            }
+            return WhitePixels(picture);
+        }
+
+        [Fact]
+        public void TheEnlargedViewStampsTheDemoNoticeOnlyWhileUnlicensed()
+        {
+            Assert.True(WhitePixelsAfterEnlarging(false, 1) > 500);
+            Assert.Equal(0, WhitePixelsAfterEnlarging(true, 1));
+            Assert.Equal(0, WhitePixelsAfterEnlarging(false, "0"));
+        }
+
+        [Fact]
+        public void SaveWritesTheTickedPicturesStampedWhileUnlicensed()
+        {
+            foreach (string name in new[] { "DARK.JPG", "PHOTO.TIF" })
+                using (Bitmap picture = new Bitmap(400, 300, PixelFormat.Format24bppRgb))
+                {
+                    using (Graphics graphics = Graphics.FromImage(picture))
+                        graphics.Clear(Color.DarkBlue);
+                    picture.Save(images.PathOf(name), name.EndsWith(".TIF") ? ImageFormat.Tiff : ImageFormat.Jpeg);
+                }
+            string card = images.FatCard("card.img", 12, "+DARK.JPG", "+PHOTO.TIF");
+            string folder = images.PathOf("saved");
+            Directory.CreateDirectory(folder);
+
+            using (Startup startup = new Startup())
+            using (RecoveryResult result = new RecoveryResult(startup, null, card))
+            {
+                result.Show();
+                Control tiles = result.Controls["pnlImages"];
+                Assert.True(TestImages.PumpUntil(() => result.Controls["lblStatus"].Text == "2 pictures found."));
+                foreach (torveren.torveren tile in tiles.Controls)
+                    tile.m_bSelected = true;
+
+                Assert.Equal(2, result.saveSelectedImages(folder));
+                result.Close();
+            }
+
+            string[] files = Array.ConvertAll(Directory.GetFiles(folder), Path.GetFileName);
+            Array.Sort(files);
+            Assert.Equal(new[] { "Image 1.jpg", "Image 2.tif" }, files);
+            using (Image saved = Image.FromFile(Path.Combine(folder, "Image 1.jpg")))
+                Assert.True(WhitePixels(saved) > 500);
+            using (Image saved = Image.FromFile(Path.Combine(folder, "Image 2.tif")))
+                Assert.Equal(ImageFormat.Tiff, saved.RawFormat);
+        }
+    }
+}
