@@ -86,12 +86,17 @@ namespace porecovery.Tests
             }
             finally
             {
-                RegistryKey key = Registry.LocalMachine.CreateSubKey(KeyPath);
-                if (before == null)
-                    key.DeleteValue("LicenseKey", false);
+                if (existing == null)
+                    Registry.LocalMachine.DeleteSubKeyTree(KeyPath, false);
                 else
-                    key.SetValue("LicenseKey", before);
-                key.Close();
+                {
+                    RegistryKey key = Registry.LocalMachine.CreateSubKey(KeyPath);
+                    if (before == null)
+                        key.DeleteValue("LicenseKey", false);
+                    else
+                        key.SetValue("LicenseKey", before);
+                    key.Close();
+                }
             }
         }
     }
