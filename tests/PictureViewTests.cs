@@ -125,7 +125,12 @@ namespace porecovery.Tests
                         graphics.Clear(Color.DarkBlue);
                     picture.Save(images.PathOf(name), name.EndsWith(".TIF") ? ImageFormat.Tiff : ImageFormat.Jpeg);
                 }
-            string card = images.FatCard("card.img", 12, "+DARK.JPG", "+PHOTO.TIF");
+            // Made by ImageMagick: a grayscale JPEG, which decodes as an indexed picture, and a
+            // TIFF with ImageMagick's tags.
+            foreach (string name in new[] { "GRAY.JPG", "MAGICK.TIF" })
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", name), images.PathOf(name));
+            string[] sources = { "DARK.JPG", "PHOTO.TIF", "GRAY.JPG", "MAGICK.TIF" };
+            string card = images.FatCard("card.img", 12, Array.ConvertAll(sources, name => "+" + name));
             string folder = images.PathOf("saved");
             Directory.CreateDirectory(folder);
 
@@ -134,21 +139,26 @@ namespace porecovery.Tests
             {
                 result.Show();
                 Control tiles = result.Controls["pnlImages"];
-                Assert.True(TestImages.PumpUntil(() => result.Controls["lblStatus"].Text == "2 pictures found."));
+                Assert.True(TestImages.PumpUntil(() => result.Controls["lblStatus"].Text == "4 pictures found."));
                 foreach (torveren.torveren tile in tiles.Controls)
                     tile.m_bSelected = true;
 
-                Assert.Equal(2, result.saveSelectedImages(folder));
+                Assert.Equal(4, result.saveSelectedImages(folder));
                 result.Close();
             }
 
             string[] files = Array.ConvertAll(Directory.GetFiles(folder), Path.GetFileName);
             Array.Sort(files);
-            Assert.Equal(new[] { "Image 1.jpg", "Image 2.tif" }, files);
-            using (Image saved = Image.FromFile(Path.Combine(folder, "Image 1.jpg")))
-                Assert.True(WhitePixels(saved) > 500);
-            using (Image saved = Image.FromFile(Path.Combine(folder, "Image 2.tif")))
-                Assert.Equal(ImageFormat.Tiff, saved.RawFormat);
+            Assert.Equal(new[] { "Image 1.jpg", "Image 2.tif", "Image 3.jpg", "Image 4.tif" }, files);
+            for (int i = 0; i < sources.Length; i++)
+                using (Image source = Image.FromFile(images.PathOf(sources[i])))
+                using (Image saved = Image.FromFile(Path.Combine(folder, files[i])))
+                {
+                    Assert.Equal(source.Size, saved.Size);
+                    Assert.Equal(files[i].EndsWith(".tif") ? ImageFormat.Tiff : ImageFormat.Jpeg, saved.RawFormat);
+                    if (files[i].EndsWith(".jpg"))
+                        Assert.True(WhitePixels(saved) > WhitePixels(source) + 500);
+                }
         }
     }
 }

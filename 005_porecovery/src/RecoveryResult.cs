@@ -289,7 +289,10 @@ namespace porecovery
 
 		/// <summary>
 		/// Writes each ticked tile's full picture as "Image N.jpg" or "Image N.tif" in its own
-		/// format; unlicensed, the picture carries the demo notice. Returns the number written.
+		/// format; unlicensed, the picture carries the demo notice. A 32-bit copy is stamped and
+		/// saved: GDI+ draws on no indexed (grayscale) picture, and Mono's libgdiplus corrupts its
+		/// heap when it encodes a read TIFF that carries another program's tags. Returns the
+		/// number written.
 		/// </summary>
 		internal int saveSelectedImages(string strFolder)
 		{
@@ -300,11 +303,13 @@ namespace porecovery
 				{
 					continue;
 				}
-				Image img = readFullImage(tile);
-				if (img == null)
+				Image imgRead = readFullImage(tile);
+				if (imgRead == null)
 				{
 					continue;
 				}
+				Image img = new Bitmap(imgRead);
+				imgRead.Dispose();
 				if (!m_frmStartup.m_bLicensedKey)
 				{
 					torveren.ImageEnlarge.addWaterMark(img);
