@@ -30,7 +30,7 @@ static int error_mode = 0;
 
 int GetLastError(void) { return last_error; }
 
-void SetLastError(int64_t code) { last_error = (int)code; }
+void SetLastError(int code) { last_error = code; }
 
 int SetErrorMode(int mode)
 {

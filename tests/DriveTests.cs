@@ -30,9 +30,13 @@ namespace porecovery.Tests
         {
             string card = Card();
             int before = TestImages.TemporaryImages();
+            string folder = new fendato.po_Disk_Info().getBackupDisk() + @"\temp\po";
+            if (Directory.Exists(folder))
+                Directory.Delete(folder);
 
             SearchRun run = new SearchRun().Recover(card, null);
 
+            Assert.True(Directory.Exists(folder), folder);
             Assert.Equal(new[] { true }, run.Created);
             Assert.Equal(100, run.ReadPercents.Last());
             Assert.Equal(2, run.Count);

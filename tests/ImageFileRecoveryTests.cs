@@ -40,15 +40,16 @@ namespace porecovery.Tests
         /// picture A: only Z's FAT chain gives it whole.
         /// </summary>
         [Theory]
-        [InlineData(12)]
-        [InlineData(16)]
-        public void AFragmentedPictureFollowsItsFatChain(int fatBits)
+        [InlineData("", 1440)]
+        [InlineData("-F 16 -a -R 1 -s 2", 8192)]
+        [InlineData("-F 16 -a -R 4 -s 2", 8192)]
+        public void AFragmentedPictureFollowsItsFatChain(string options, int kilobytes)
         {
             images.Picture("A.JPG", 64, 48, 4);
             File.WriteAllBytes(images.PathOf("HOLE.BIN"), new byte[3000]);
             images.Picture("L.JPG", 50, 40, 5);
             images.Picture("Z.JPG", 160, 120, 6);
-            string card = images.FatCard("card.img", fatBits, "+A.JPG", "+HOLE.BIN", "+L.JPG", "-HOLE.BIN", "+Z.JPG", "-A.JPG");
+            string card = images.FatCard("card.img", options, kilobytes, "+A.JPG", "+HOLE.BIN", "+L.JPG", "-HOLE.BIN", "+Z.JPG", "-A.JPG");
 
             SearchRun run = new SearchRun().Recover(null, card);
 
@@ -108,6 +109,51 @@ namespace porecovery.Tests
 
             Assert.Equal(1, run.Count);
             Assert.True(TestImages.SamePixels(run.Fendato.readFullImage(0), images.PathOf("PHOTO.JPG")));
+        }
+
+        /// <summary>
+        /// The FATs' size or count is worked out from the FATs' F8 FF media marks; the pictures
+        /// are under 30 KB, so only the FAT pass finds them.
+        /// </summary>
+        [Theory]
+        [InlineData(22, 2)]   // sectors per FAT
+        [InlineData(16, 1)]   // number of FATs
+        public void AZeroFatSizeOrCountInTheBootSectorIsWorkedOut(int offset, int length)
+        {
+            images.Picture("A.JPG", 64, 48, 14);
+            images.Picture("B.JPG", 50, 40, 15);
+            images.Picture("C.TIF", 40, 30, 16);
+            string card = images.FatCard("card.img", "-s 8", 1024, "+A.JPG", "+B.JPG", "+C.TIF");
+            using (FileStream stream = File.OpenWrite(card))
+            {
+                stream.Seek(offset, SeekOrigin.Begin);
+                stream.Write(new byte[length], 0, length);
+            }
+
+            SearchRun run = new SearchRun().Recover(null, card);
+
+            Assert.Equal(3, run.Count);
+            Assert.True(TestImages.SamePixels(run.Fendato.readFullImage(1), images.PathOf("B.JPG")));
+        }
+
+        private static int RecoveredPercent(string card)
+        {
+            fendato.FileAnalyzer analyzer = new fendato.FileAnalyzer();
+            analyzer.initiateAnalyzer(card);
+            analyzer.searchImageByFAT();
+            return analyzer.m_iRecoveredPct;
+        }
+
+        [Fact]
+        public void OnlyTheClustersOfDecodedPicturesCountAsRecovered()
+        {
+            images.Picture("GOOD.JPG", 200, 150, 17);
+            byte[] bad = new byte[30000];
+            bad[0] = 0xFF; bad[1] = 0xD8; bad[2] = 0xFF; bad[3] = 0xE0;
+            File.WriteAllBytes(images.PathOf("BAD.JPG"), bad);
+
+            Assert.Equal(RecoveredPercent(images.FatCard("good.img", 12, "+GOOD.JPG")),
+                RecoveredPercent(images.FatCard("both.img", 12, "+BAD.JPG", "+GOOD.JPG")));
         }
 
         [Fact]

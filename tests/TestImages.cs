@@ -51,13 +51,21 @@ namespace porecovery.Tests
         }
 
         /// <summary>
-        /// A FAT card image (mkfs.fat, mtools); each step is "+NAME" to copy a picture in and
-        /// "-NAME" to delete it. One reserved sector, as fendato reads the FATs from sector 1.
+        /// A FAT12 floppy or a FAT16 card with one reserved sector.
         /// </summary>
         public string FatCard(string name, int fatBits, params string[] steps)
         {
+            return FatCard(name, fatBits == 12 ? "" : "-F 16 -a -R 1 -s 2", fatBits == 12 ? 1440 : 8192, steps);
+        }
+
+        /// <summary>
+        /// A FAT card image of so many KiB (mkfs.fat with the options given, mtools); each step is
+        /// "+NAME" to copy a picture in and "-NAME" to delete it.
+        /// </summary>
+        public string FatCard(string name, string options, int kilobytes, params string[] steps)
+        {
             string card = PathOf(name);
-            Run("mkfs.fat", fatBits == 12 ? "-C \"" + card + "\" 1440" : "-F 16 -a -R 1 -s 2 -C \"" + card + "\" 8192");
+            Run("mkfs.fat", options + " -C \"" + card + "\" " + kilobytes);
             foreach (string step in steps)
             {
                 string file = step.Substring(1);

@@ -186,9 +186,9 @@ namespace fendato
             {
                 return -1;
             }
-            // FAT copies are read back to back from sector 1, and each copy's sectors are marked
-            // used in m_SectorMap.
-            m_objFS.Seek(m_objBI.bytes_per_sec , SeekOrigin.Begin);
+            // FAT copies are read back to back from the first sector after the reserved ones, and
+            // each copy's sectors are marked used in m_SectorMap.
+            m_objFS.Seek((long)m_objBI.res_sec * m_objBI.bytes_per_sec , SeekOrigin.Begin);
             int nLen = getFatByteLength();
 
             byte[][] cFatContent = new byte[m_objBI.fat_copies][];
@@ -198,7 +198,7 @@ namespace fendato
             {
                 cFatContent[i] = new byte[nLen];
                 cFatContent[i] = m_objBR.ReadBytes(nLen);
-                int j = m_objBI.sec_per_fat * i + 1;
+                int j = m_objBI.sec_per_fat * i + m_objBI.res_sec;
                 for(int k=0; k<m_objBI.sec_per_fat && j + k < m_SectorMap.Length; k++)
                 {
                     m_SectorMap[j + k] = true;
@@ -291,6 +291,7 @@ namespace fendato
             {
                 m_bSelected = false; 
                 m_SearchStatus = 2;
+                closeImageFile();
                 return 0; 
             }
             m_SearchStatus = 1; 
@@ -373,6 +374,11 @@ namespace fendato
                             // readCluster also records the cluster in m_alImageFATList. Those
                             // clusters are marked 2 only if the bytes decode as an image.
                             byte[] cCluster = readCluster(i);
+                            if ((iTemp & m_ClusterEnd) == m_ClusterEnd)
+                            {
+                                allBytesList.Add(cCluster);
+                                temLength += (long)cCluster.Length;
+                            }
                             // 40 MiB, i.e. 41,943,040 bytes; this caps a runaway or looping chain.
                             long maximgsize = (40 * 1024 * 1024);
 
@@ -455,6 +461,7 @@ namespace fendato
                             catch(Exception) 
                             {
                                 // the bytes are not a readable image; go on with the next cluster
+                                m_alImageFATList.Clear();
                             }
                         }
                     }
@@ -490,7 +497,7 @@ namespace fendato
         /// Get the table content of the usFatNum table in the whole fat table.//
 		private byte[] getFat(ushort usFatNum)
 		{
-			long posOffset = ((long)usFatNum * m_objBI.sec_per_fat + 1) * m_objBI.bytes_per_sec;
+			long posOffset = ((long)usFatNum * m_objBI.sec_per_fat + m_objBI.res_sec) * m_objBI.bytes_per_sec;
 			int dataLength = getFatByteLength();
 			m_objFS.Seek(posOffset, SeekOrigin.Begin);
 			byte[] cFatContent = new byte[dataLength];
@@ -717,6 +724,7 @@ namespace fendato
                 }
                 catch(Exception) 
                 {
+					objFS.Close();
 					return null;
                 }
             }
@@ -732,6 +740,7 @@ namespace fendato
             }
             catch(Exception)
             {
+				objFS.Close();
 				return null;
             }
 
@@ -751,6 +760,7 @@ namespace fendato
             }
             catch (Exception)
             {
+				objFS.Close();
 				return null;
             }
 
@@ -833,7 +843,7 @@ namespace fendato
                     m_objFS.Seek(objBI.bytes_per_sec, SeekOrigin.Begin);
                     byte[] cTemp = new byte[2];
                     cTemp = m_objBR.ReadBytes(2);
-                    if (2 == cTemp.Length && 0xf8 == cTemp[0] && 0xff == cTemp[0]) // 4bits//
+                    if (2 == cTemp.Length && 0xf8 == cTemp[0] && 0xff == cTemp[1]) // 4bits//
                     {
                         usDamage = 0;
                         fatCopys = 1;
@@ -842,7 +852,7 @@ namespace fendato
                         {
                             m_objFS.Seek(objBI.bytes_per_sec - 2, SeekOrigin.Current);
                             cTemp = m_objBR.ReadBytes(2);
-                            if (0xf8 == cTemp[0] && 0xff == cTemp[0])
+                            if (0xf8 == cTemp[0] && 0xff == cTemp[1])
                             {
                                 objBI.sec_per_fat = i;
                                 fatCopys++;
@@ -863,16 +873,15 @@ namespace fendato
                         m_objFS.Seek(objBI.bytes_per_sec, SeekOrigin.Begin);
                         byte[] cTemp = new byte[2];
                         cTemp = m_objBR.ReadBytes(2);
-                        if (2 == cTemp.Length && 0xf8 == cTemp[0] && 0xff == cTemp[0]) // 4bits//
+                        if (2 == cTemp.Length && 0xf8 == cTemp[0] && 0xff == cTemp[1]) // 4bits//
                         {
                             usDamage = 0;
                             fatCopys = 1;
-                            objBI.sec_per_fat = 1;
                             for (ushort i = 1; i < objBI.sec_per_clus; i += objBI.sec_per_fat)
                             {
-                                m_objFS.Seek(objBI.sec_per_fat - 2, SeekOrigin.Current);
+                                m_objFS.Seek(objBI.bytes_per_sec * objBI.sec_per_fat - 2, SeekOrigin.Current);
                                 cTemp = m_objBR.ReadBytes(2);
-                                if (0xf8 == cTemp[0] && 0xff == cTemp[0])
+                                if (0xf8 == cTemp[0] && 0xff == cTemp[1])
                                 {
                                     fatCopys++;
                                 }
@@ -1045,6 +1054,7 @@ namespace fendato
                         catch (Exception)
                         {
                             // the bytes are not a readable image; go on with the next cluster
+                            m_alImageFATList.Clear();
                         }
                     }
                 }

@@ -34,7 +34,7 @@ namespace fendato
 			private static extern int GetLastError();
 
 		[DllImport("kernel32", SetLastError=true)]
-			private static extern void SetLastError(long iErrorCode);
+			private static extern void SetLastError(int iErrorCode);
 
 		[DllImport("kernel32", SetLastError=true)]
 			private static extern int SetErrorMode(int iErrorMode);	
@@ -91,8 +91,9 @@ namespace fendato
 		public po_Disk_Info()
 		{
 			sortDisk();
-			// Only the first instance creates the image folder. The check runs before
-			// m_iInstanceNum is set, while it is still the default 0.
+			// Only the first instance creates the image folder, \temp\po on the backup disk until a
+			// caller sets m_Img_Dir. The check runs before m_iInstanceNum is set, while it is still
+			// the default 0.
 			if(m_iInstanceNum == 0)
 			{
 				DirectoryInfo objFolder = new DirectoryInfo(m_BackupDisk + m_Img_Dir);
@@ -152,6 +153,7 @@ namespace fendato
 			long TotalNumClst = 0;
 			long NumOfFreeClst = 0;
 			int iOldErrorMode =SetErrorMode(0x8007);
+			SetLastError(0);
 
 			// GetDiskFreeSpace needs a root path such as "c:\", and callers pass "c:".
 			sDrive = sDrive + @"\";
@@ -162,8 +164,8 @@ namespace fendato
 			// 1000 x 8 x 512 = 4096000.
 			lFreeBytesOnDisk = NumOfFreeClst * SecPerClst * BytPerSec;
 			int iError;
-			// Unlike the other two queries, the last error is neither cleared before nor reset
-			// after, so a leftover error 21 can also give -1.
+			// As in getDiskSize, the last error is cleared before the query, so only this query's
+			// error 21 gives -1.
 			iError = GetLastError();
 			if(21 == iError)
 			{
@@ -253,6 +255,7 @@ namespace fendato
 			drives = Directory.GetLogicalDrives();
 			m_BackupDiskFreeSpace = 0;
 			m_BackupDisk = null;
+			m_RemovableDisks.Clear();
 			for(int i =0; i < drives.Length;i ++)
 			{
 								
@@ -264,8 +267,7 @@ namespace fendato
 				{
 					case DriveType.DRIVE_REMOVABLE:
 						
-						// Removable drives are added on every call and never cleared, so calling
-						// this again adds them twice.
+						// The list is cleared at the start of each call, so a drive is listed once.
 						m_RemovableDisks.Add(s2);
 						
 							break;
@@ -305,7 +307,7 @@ namespace fendato
 		}
 				
 		public const String m_Img_NameRoot = @"\temp";
-		public String m_Img_Dir;
+		public String m_Img_Dir = m_Img_NameRoot + @"\po";
 		
 		
 		public int m_iInstanceNum;

@@ -83,16 +83,16 @@ namespace fendato
 							// is a jpeg picture
 						{
 							// The stream has already moved past the whole buffer, so the offset of
-							// byte i is Position - 256 + i. On a short read near end of file this
-							// counts back a full 256 bytes all the same.
-							m_lImageBegin = fs.Position - buff_size + i;
+							// byte i is Position - rl + i, rl being 256 except for a short read
+							// near end of file.
+							m_lImageBegin = fs.Position - rl + i;
 							found = JPEG_FILE;
 							break;
 						}
 						else if(('I' == readBytes[i] && 'I' == readBytes[i+1] && 42 == readBytes[i+2] && 0x0 == readBytes[i+3])||
 							('M' == readBytes[i] && 'M' == readBytes[i+1] && 0x0 == readBytes[i+2] && 42 == readBytes[i+3]))
 						{
-							m_lImageBegin = fs.Position - buff_size + i;
+							m_lImageBegin = fs.Position - rl + i;
 							found = TIF_FILE;
 							break;
 						}
@@ -144,7 +144,7 @@ namespace fendato
 								if( (0xff == readBytes[i] && 0xd9 == readBytes[i+1] && 0x0 == readBytes[i+2] && 0x0 == readBytes[i+3]) ||
 									(0xff == readBytes[i] && 0xd9 == readBytes[i+1] && 0xff == readBytes[i+2] && 0xff == readBytes[i+3]))
 								{
-									m_lImageEnd = fs.Position - buff_size + i+2;
+									m_lImageEnd = fs.Position - readBytes.Length + i+2;
 									found = JPEG_FILE;
 									break;
 								}
@@ -182,7 +182,7 @@ namespace fendato
 									('M' == readBytes[i] && 'M' == readBytes[i+1] && 0x0 == readBytes[i+2] && 42 == readBytes[i+3])||
 									(0xff == readBytes[i] && 0xD8 == readBytes[i+1] && 0xff == readBytes[i+2] && 0xE0 == (readBytes[i+3] & 0xF0)))
 								{
-									m_lImageEnd = fs.Position - buff_size + i - 1;
+									m_lImageEnd = fs.Position - readBytes.Length + i - 1;
 									found = TIF_FILE;
 									break;
 								}

@@ -165,8 +165,9 @@ namespace fendato
         }
         catch (UserExceptions.UserExceptions ex)
         {
-          m_SearchThread.Abort();
           MessageBox.Show(ex.exSource + ": " + ex.exErrorMessage);
+          OnSearchDoneEvent(0);
+          m_SearchThread.Abort();
           return;
         }
       }
@@ -525,9 +526,8 @@ namespace fendato
       catch (IOException e)
       {
         OnCopyDoneEvent(false);
-        // Aborting this thread ends it here, so the message box after this call is not reached.
-        m_CopyThread.Abort();
         MessageBox.Show(e.Source + ":" + e.Message);
+        m_CopyThread.Abort();
       }
 
     }
