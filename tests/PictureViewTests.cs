@@ -66,6 +66,60 @@ namespace porecovery.Tests
             name = "kept";
             Assert.False(format.getPropertyNameByID(0x7777, ref name, ref value));
             Assert.Equal("kept", name);
+
+            // Coded values as FormatValue gives them: bytes as hex pairs, shorts unsigned.
+            Assert.Equal("Version 2.0.0.0", Named(0x0000, 1, 2, 0, 0, 0));
+            Assert.Equal("Sea level", Named(0x0005, 1, 0));
+            Assert.Equal("Uncalibrated", Named(0xA001, 3, 0xFF, 0xFF));
+            Assert.Equal("inches", Named(0x0128, 3, 2, 0));
+            Assert.Equal("centimeters", Named(0x0128, 3, 3, 0));
+        }
+
+        private static string Named(int id, short type, params byte[] value)
+        {
+            PropertyItemFormat format = new PropertyItemFormat();
+            string name = "", text = format.FormatValue(Item(type, value));
+            format.getPropertyNameByID(id, ref name, ref text);
+            return text;
+        }
+
+        [Fact]
+        public void ATileShowsItsCaptionAgainAfterHidingIt()
+        {
+            using (torveren.torveren tile = new torveren.torveren())
+            using (Bitmap picture = new Bitmap(400, 100))
+            {
+                tile.showImagename(false, "");
+                tile.showImagename(true, "Image 1.jpg");
+                tile.loadImage(picture);
+
+                Control caption = tile.Controls["lblImageName"];
+                Assert.True(caption.Height > 0);
+                Assert.True(tile.Controls["pbxThumbnail"].Bottom <= caption.Top);
+            }
+        }
+
+        [Fact]
+        public void ATileAtItsOwnSizeDrawsItsBorder()
+        {
+            using (Form form = new Form())
+            using (torveren.torveren tile = new torveren.torveren())
+            {
+                form.ClientSize = new Size(300, 300);
+                form.StartPosition = FormStartPosition.Manual;
+                form.Location = new Point(0, 0);
+                form.Controls.Add(tile);
+                form.Show();
+                System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+                TestImages.PumpUntil(() => watch.ElapsedMilliseconds > 500);
+                Rectangle bounds = tile.RectangleToScreen(tile.ClientRectangle);
+                using (Bitmap shot = new Bitmap(bounds.Width, bounds.Height))
+                {
+                    using (Graphics graphics = Graphics.FromImage(shot))
+                        graphics.CopyFromScreen(bounds.Location, Point.Empty, bounds.Size);
+                    Assert.Equal(Color.FromArgb(124, 124, 124).ToArgb(), shot.GetPixel(0, bounds.Height / 2).ToArgb());
+                }
+            }
         }
 
         [Fact]

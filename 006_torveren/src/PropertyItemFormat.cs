@@ -337,8 +337,9 @@ namespace torveren
 				case 0x0000:
 					strName = "GPSVersionID";
 					// The match is on the exact formatted string, so strValue must already hold
-					// the output of the matching Format method. Any other text becomes "reserved".
-					if (strValue == "33554432") 
+					// the output of the matching Format method, hex pairs for this byte tag. Any
+					// other text becomes "reserved".
+					if (strValue == "02-00-00-00") 
 					{
 						strValue = "Version 2.0.0.0";
 					} 
@@ -387,9 +388,9 @@ namespace torveren
 					break;
 				case 0x0005:			
 					strName = "GPSAltitudeRef";
-					// Only 0 is named. Every other altitude reference, including 1, is reported as
-					// "reserved".
-					if (strValue == "0") 
+					// Only 0, formatted as the hex pair "00", is named. Every other altitude
+					// reference, including 1, is reported as "reserved".
+					if (strValue == "00") 
 					{
 						strValue = "Sea level";
 					} 
@@ -695,13 +696,13 @@ namespace torveren
 					break;
 				case 0x0128:
 					strName = "ResolutionUnit";
-					// Codes other than 1 and 2 are replaced with "reserved", unlike several tags
+					// Codes other than 2 and 3 are replaced with "reserved", unlike several tags
 					// below that keep unknown codes as they stand.
-					if (strValue == "1") 
+					if (strValue == "2") 
 					{
 						strValue = "inches";
 					} 
-					else if (strValue == "2") 
+					else if (strValue == "3") 
 					{
 						strValue = "centimeters";
 					} 
@@ -1146,8 +1147,9 @@ namespace torveren
 					break;
 				case 0x5110:
 					strName = "PixelUnit";
-					// Only 0 is translated. Other pixel units keep their raw text.
-					if (strValue == "0") 
+					// Only 0, a byte formatted as "00", is translated. Other pixel units keep
+					// their raw text.
+					if (strValue == "00") 
 					{
 						strValue = "unknown";
 					} 
@@ -1407,7 +1409,7 @@ namespace torveren
 					{
 						strValue = "sRGB";
 					} 
-					else if (strValue == "-1") 
+					else if (strValue == "65535") 
 					{
 						strValue = "Uncalibrated";
 					} 

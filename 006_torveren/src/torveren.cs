@@ -70,6 +70,8 @@ namespace torveren
 			}
 			else
 			{
+				// The caption gets back the height the designer gives it.
+				lblImageName.Height = 16;
 				lblImageName.Text = strImagename;
 			}
 		}
@@ -102,11 +104,14 @@ namespace torveren
 
 			Rectangle orRect = new Rectangle(m_intLeft, m_intTop, m_intWidth, m_intHeight);
 			graph.DrawRectangle(orPen, orRect);
+			orPen.Dispose();
+			graph.Dispose();
 		}
 
 		public torveren()
 		{
 			InitializeComponent();
+			initParam();
 		}
 
 		/// <summary>
@@ -380,7 +385,7 @@ namespace torveren
 			}
 			else
 			{
-				intGridHeight = Height - 6 - lblImageName.Height;
+				intGridHeight = Height - 9 - lblImageName.Height;
 			}
 			Image.GetThumbnailImageAbort myCallBack = new Image.GetThumbnailImageAbort(ThumbnailCallback);
             // Height over width, so a wide image gives a ratio below 1. Needs m_Image set; a zero
@@ -411,7 +416,13 @@ namespace torveren
 			pbxThumbnail.SizeMode = PictureBoxSizeMode.CenterImage;
 			// The returned thumbnail is a new image at exactly the box size, so CenterImage shows
 			// it without cropping.
+			Image oldThumbnail = pbxThumbnail.Image;
 			pbxThumbnail.Image = m_Image.GetThumbnailImage(intImgeWidth, intImgeHeight, myCallBack, IntPtr.Zero);
+			// The tile's previous thumbnail is its own copy, so it is disposed once replaced.
+			if (oldThumbnail != null)
+			{
+				oldThumbnail.Dispose();
+			}
 		}
 
 		private bool ThumbnailCallback() 
