@@ -50,6 +50,23 @@ namespace porecovery.Tests
         }
 
         [Fact]
+        public void AToolButtonClickedGivesItsFormItsDialogResult()
+        {
+            using (Form form = new Form())
+            {
+                poButton.poToolButton cancel = new poButton.poToolButton();
+                cancel.DialogResult = DialogResult.Cancel;
+                form.Controls.Add(cancel);
+                form.CancelButton = cancel;
+                form.Show();
+
+                cancel.PerformClick();
+
+                Assert.Equal(DialogResult.Cancel, form.DialogResult);
+            }
+        }
+
+        [Fact]
         public void AFailingKeyConfirmedInEnterKeyLeavesStartupUnlicensed()
         {
             RegistryKey existing = Registry.LocalMachine.OpenSubKey(KeyPath);

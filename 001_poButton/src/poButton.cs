@@ -176,6 +176,7 @@ namespace poButton
 				{
 					e.Graphics.DrawString(this.Text,this.Font,System.Drawing.SystemBrushes.ControlText,drawTextFrom,stringFormat);
 				}
+				stringFormat.Dispose();
 			}
 			catch{}
 		}
@@ -218,9 +219,9 @@ namespace poButton
 				}
 			
 				// Resetting the current index keeps MouseMove's comparison with the normal index
-				// valid after the switch.
+				// valid after the switch; a disabled button keeps its disabled picture.
 				m_iCurrentImageIndex = m_iNormalImageIndex;
-				this.BackgroundImage = imageList1.Images[m_iNormalImageIndex];
+				this.BackgroundImage = imageList1.Images[m_bDisabled ? m_iDisabledImageIndex : m_iNormalImageIndex];
 			}
 		}
 

@@ -87,6 +87,7 @@ namespace poButton
 			// look on hover and a sunken look on focus.
 			g.DrawLine(p, new Point(1, rcBounds.Height), new Point(rcBounds.Width, rcBounds.Height));
 			g.DrawLine(p, new Point(rcBounds.Width, 0), new Point(rcBounds.Width, rcBounds.Height));
+			p.Dispose();
 
 			if ((Image != null) && bMouseDown)
 			{
@@ -119,6 +120,19 @@ namespace poButton
 			{
 				IsDefault = value;
 			}
+		}
+		/// <summary>
+		/// As a Button does, a click first gives the form this button's DialogResult, so an accept
+		/// or cancel button closes its dialog with that result.
+		/// </summary>
+		protected override void OnClick(EventArgs e)
+		{
+			Form form = FindForm();
+			if (form != null)
+			{
+				form.DialogResult = DialogResult;
+			}
+			base.OnClick(e);
 		}
 		public void PerformClick()
 		{
