@@ -304,6 +304,7 @@ namespace porecovery
 																m_activerect.Width + 2 * iThick,
 																m_activerect.Height + 2 * iThick);
 					e.Graphics.DrawRectangle(p, rt);
+					p.Dispose();
 				}
 			}
 			catch{}
