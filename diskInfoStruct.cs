@@ -9,14 +9,3 @@ public struct DiskInfo
   public long diskSize;
   public long diskFreeSpace;
 };
-
-/// <summary>
-/// Geometry used to size the read step in CalculateReadStepSize.
-/// </summary>
-public struct DiskSectorInfo
-{
-  public long BytePerSec;
-  public long SecPerClst;
-  public long NumOfFreeClst;
-  public long TotalNumClst;
-};

@@ -96,12 +96,10 @@ namespace fendato
 
             // The fields follow the standard boot sector layout from offset 0, so the read order
             // must not change.
-            m_objFS.Seek((long)0, SeekOrigin.Begin);
+            m_objFS.Seek(0, SeekOrigin.Begin);
 
-            objBI.code = new byte[3];
             objBI.code = m_objBR.ReadBytes(3);
 
-            objBI.system_id = new char[8];
             objBI.system_id = m_objBR.ReadChars(8);
 			
             objBI.bytes_per_sec = m_objBR.ReadUInt16();
@@ -129,7 +127,6 @@ namespace fendato
             // Offset 54 holds the 8-character file system type of a FAT12/FAT16 extended boot
             // record, for example "FAT12   " with trailing spaces.
             m_objFS.Seek(54, SeekOrigin.Begin);
-            objBI.fat_format = new char[8];
             objBI.fat_format = m_objBR.ReadChars(8);
 
             if (objBI.bytes_per_sec >= 2)
@@ -137,7 +134,6 @@ namespace fendato
                 // The 55 AA boot signature sits in the last two bytes of the boot sector, offset
                 // 510 for 512-byte sectors.
                 m_objFS.Seek(objBI.bytes_per_sec - 2, SeekOrigin.Begin);
-                objBI.disk_signature = new byte[2];
                 objBI.disk_signature = m_objBR.ReadBytes(2);
             }
 
@@ -196,7 +192,6 @@ namespace fendato
             int i;
             for(i = 0; i < m_objBI.fat_copies; i++)
             {
-                cFatContent[i] = new byte[nLen];
                 cFatContent[i] = m_objBR.ReadBytes(nLen);
                 int j = m_objBI.sec_per_fat * i + m_objBI.res_sec;
                 for(int k=0; k<m_objBI.sec_per_fat && j + k < m_SectorMap.Length; k++)
@@ -377,7 +372,7 @@ namespace fendato
                             if ((iTemp & m_ClusterEnd) == m_ClusterEnd)
                             {
                                 allBytesList.Add(cCluster);
-                                temLength += (long)cCluster.Length;
+                                temLength += cCluster.Length;
                             }
                             // 40 MiB, i.e. 41,943,040 bytes; this caps a runaway or looping chain.
                             long maximgsize = (40 * 1024 * 1024);
@@ -392,7 +387,7 @@ namespace fendato
                                 idx++;
                                 int nLength = cCluster.Length;
                                 allBytesList.Add(cCluster);
-                                temLength += (long)nLength;
+                                temLength += nLength;
 
                                 cCluster = readCluster(iTemp);
                                 if (null == cCluster)
@@ -408,7 +403,7 @@ namespace fendato
                                 {
                                     nLength = cCluster.Length;
                                     allBytesList.Add(cCluster);
-                                    temLength += (long)nLength;
+                                    temLength += nLength;
                                 }
                             }
                             byte[] allBytes = new byte[temLength];
@@ -433,12 +428,12 @@ namespace fendato
                                 Image objTemp = Image.FromStream(objMS);
                                 m_alImageMapList.Add(m_alClusterList);
 
-                                int iTemp1 = objTemp.Width;
-                                int iTemp2 = objTemp.Height;
+                                int iWidth = objTemp.Width;
+                                int iHeight = objTemp.Height;
 
                                 // The thumbnail is 120 pixels wide and keeps the aspect ratio: a
                                 // 640x480 photo gives 120x90.
-                                Image newImg = objTemp.GetThumbnailImage(120, 120 * iTemp2 / iTemp1, null, IntPtr.Zero);
+                                Image newImg = objTemp.GetThumbnailImage(120, 120 * iHeight / iWidth, null, IntPtr.Zero);
 
                                 RecoveredImage objRI = new RecoveredImage();
                                 objRI.m_objImage = newImg;
@@ -451,9 +446,9 @@ namespace fendato
                                 // Only after a successful decode are the clusters read for this
                                 // image marked as recovered, and the list is cleared for the next
                                 // attempt.
-                                for (int iTemp3 = 0; iTemp3 < m_alImageFATList.Count; iTemp3++)
+                                for (int iFatIdx = 0; iFatIdx < m_alImageFATList.Count; iFatIdx++)
                                 {
-                                    m_ClusterMap[(int)m_alImageFATList[iTemp3]] = 2;
+                                    m_ClusterMap[(int)m_alImageFATList[iFatIdx]] = 2;
                                 }
                                 m_alImageFATList.Clear();
                                 imgCount++;
@@ -466,15 +461,15 @@ namespace fendato
                         }
                     }
                 }
-            int iTemp4 = 0;
+            int iLeftImgCount = 0;
             // A stopped search skips the leftover scan but still computes the percentage, raises
             // SearchDoneEvent and closes the file.
             if (-1 != m_SearchStatus) 
             { 
-                iTemp4 = searchLeftCluster(cGoodFat); 
+                iLeftImgCount = searchLeftCluster(cGoodFat); 
             }
             m_iRecoveredPct = getClusterStatistics();
-            imgCount += iTemp4;
+            imgCount += iLeftImgCount;
             OnSearchDoneEvent();
             if (-1 != m_SearchStatus)
             {
@@ -500,10 +495,7 @@ namespace fendato
 			long posOffset = ((long)usFatNum * m_objBI.sec_per_fat + m_objBI.res_sec) * m_objBI.bytes_per_sec;
 			int dataLength = getFatByteLength();
 			m_objFS.Seek(posOffset, SeekOrigin.Begin);
-			byte[] cFatContent = new byte[dataLength];
-			cFatContent = m_objBR.ReadBytes(dataLength);
-			
-			return cFatContent;
+			return m_objBR.ReadBytes(dataLength);
 		}
 
         /// Get Data Cluster from the icluster number and return the position of the cluster.//
@@ -631,8 +623,7 @@ namespace fendato
         {
             ulong iPos = getDataCluster(iClusterNum);
             m_objFS.Seek((long)iPos, SeekOrigin.Begin);
-            byte[] bBuff = new byte[10];
-            bBuff = m_objBR.ReadBytes(10);
+            byte[] bBuff = m_objBR.ReadBytes(10);
             // Fewer than 10 bytes means the cluster lies past the end of the image file.
             if (10 > bBuff.Length)
             {
@@ -669,9 +660,7 @@ namespace fendato
 
             m_objFS.Seek((long)iPos, SeekOrigin.Begin);
             int iSize = m_objBI.bytes_per_sec * m_objBI.sec_per_clus;
-            byte[] bBuff = new byte[iSize];
-            bBuff = m_objBR.ReadBytes(iSize);
-            return bBuff;
+            return m_objBR.ReadBytes(iSize);
         }
 
         private byte[] readClusterOnly(int iFatValue)
@@ -685,9 +674,7 @@ namespace fendato
 
             m_objFS.Seek((long)iPos, SeekOrigin.Begin);
             int iSize = m_objBI.bytes_per_sec * m_objBI.sec_per_clus;
-            byte[] bBuff = new byte[iSize];
-            bBuff = m_objBR.ReadBytes(iSize);
-            return bBuff;
+            return m_objBR.ReadBytes(iSize);
         }
 
         public Image readImageFromDIFile(int iIdx)
@@ -697,7 +684,7 @@ namespace fendato
             int iSize = (int)alTemp[0];
 
             long length = (long)alTemp[alTemp.Count - 1];
-            byte[] buffer = new byte[length]; ;
+            byte[] buffer = new byte[length];
             int iOffset = 0;
 
             // A separate stream is opened so this works after the search has closed m_objFS.
@@ -713,8 +700,7 @@ namespace fendato
                     ulong pos = (ulong)alTemp[i];
 
                     objFS.Seek((long)pos, SeekOrigin.Begin);
-                    byte[] rByte = new byte[iSize];
-                    rByte = objBR.ReadBytes(iSize);
+                    byte[] rByte = objBR.ReadBytes(iSize);
 
                     for (int j = 0; j < iSize; j++)
                     {
@@ -729,7 +715,7 @@ namespace fendato
                 }
             }
             int iRemain = (int)length - iOffset;
-            byte[] remainByte = new byte[iRemain];
+            byte[] remainByte;
             try
             {
                 ulong pos = (ulong)alTemp[alTemp.Count - 2];
@@ -795,10 +781,9 @@ namespace fendato
                 // 128 probes. On a hit, the stream position just after the signature becomes the
                 // sector size.
                 m_objFS.Seek(46, SeekOrigin.Begin);
-                byte[] cTemp = new byte[2];
                 for (int i = 0; i < 2048; i += 16)
                 {
-                    cTemp = m_objBR.ReadBytes(2);
+                    byte[] cTemp = m_objBR.ReadBytes(2);
                     if (2 == cTemp.Length && 0x55 == cTemp[0] && 0xAA == cTemp[1])
                     {
                         usDamage = 0;
@@ -823,7 +808,6 @@ namespace fendato
             if (0 == usDamage)
             {
                 string fatFormat = new string(objBI.fat_format);
-                fatFormat.Trim();
                 if (fatFormat.CompareTo("FAT12   ") != 0 && fatFormat.CompareTo("FAT16   ") != 0 && fatFormat.CompareTo("FAT32   ") != 0)
                 {
                     usDamage = 2;
@@ -841,8 +825,7 @@ namespace fendato
                 {
                     usDamage = 2;
                     m_objFS.Seek(objBI.bytes_per_sec, SeekOrigin.Begin);
-                    byte[] cTemp = new byte[2];
-                    cTemp = m_objBR.ReadBytes(2);
+                    byte[] cTemp = m_objBR.ReadBytes(2);
                     if (2 == cTemp.Length && 0xf8 == cTemp[0] && 0xff == cTemp[1]) // 4bits//
                     {
                         usDamage = 0;
@@ -871,8 +854,7 @@ namespace fendato
                     {
                         usDamage = 2;
                         m_objFS.Seek(objBI.bytes_per_sec, SeekOrigin.Begin);
-                        byte[] cTemp = new byte[2];
-                        cTemp = m_objBR.ReadBytes(2);
+                        byte[] cTemp = m_objBR.ReadBytes(2);
                         if (2 == cTemp.Length && 0xf8 == cTemp[0] && 0xff == cTemp[1]) // 4bits//
                         {
                             usDamage = 0;
@@ -962,9 +944,8 @@ namespace fendato
 
                         m_alClusterList = new ArrayList();
 
-                        m_alClusterList.Clear();
-                        int vertLength = m_objBI.bytes_per_sec * m_objBI.sec_per_clus;
-                        m_alClusterList.Add(vertLength);
+                        int length = m_objBI.bytes_per_sec * m_objBI.sec_per_clus;
+                        m_alClusterList.Add(length);
 
                         ArrayList allBytesList = new ArrayList();
                         int idx = 1;
@@ -1030,20 +1011,20 @@ namespace fendato
                             Image objTemp = Image.FromStream(objMS);
                             m_alImageMapList.Add(m_alClusterList);
 
-                            int iTemp1 = objTemp.Width;
-                            int iTemp2 = objTemp.Height;
+                            int iWidth = objTemp.Width;
+                            int iHeight = objTemp.Height;
 
                             RecoveredImage objRI = new RecoveredImage();
-                            objRI.m_objImage = objTemp.GetThumbnailImage(120, 120 * iTemp2 / iTemp1, null, IntPtr.Zero);
+                            objRI.m_objImage = objTemp.GetThumbnailImage(120, 120 * iHeight / iWidth, null, IntPtr.Zero);
                             objRI.m_strExt = ext;
                             objRI.m_strFileName = "";
                             OnImageFoundEvent(objRI);
 
                             objTemp.Dispose();
 
-                            for (int iTemp3 = 0; iTemp3 < m_alImageFATList.Count; iTemp3++)
+                            for (int iFatIdx = 0; iFatIdx < m_alImageFATList.Count; iFatIdx++)
                             {
-                                m_ClusterMap[(int)m_alImageFATList[iTemp3]] = 2;
+                                m_ClusterMap[(int)m_alImageFATList[iFatIdx]] = 2;
                             }
                             m_alImageFATList.Clear();
                             // On success, the clusters just consumed are skipped so they are not

@@ -9,6 +9,9 @@ namespace fendato
 {
 	#region "struct definition"
 
+	/// <summary>
+	/// Geometry used to size the read step in CalculateReadStepSize.
+	/// </summary>
 	public struct DiskSectorInfo
 	{
 		public long BytePerSec;
@@ -97,7 +100,7 @@ namespace fendato
 			if(m_iInstanceNum == 0)
 			{
 				DirectoryInfo objFolder = new DirectoryInfo(m_BackupDisk + m_Img_Dir);
-				if("False" == objFolder.Exists.ToString())
+				if(!objFolder.Exists)
 				{
 					objFolder.Create();
 				}
@@ -259,16 +262,16 @@ namespace fendato
 			for(int i =0; i < drives.Length;i ++)
 			{
 								
-				string s2 = drives[i].TrimEnd('\\');
-				int dd = GetDriveType(s2);
+				string sDrive = drives[i].TrimEnd('\\');
+				int iDriveType = GetDriveType(sDrive);
 
 				int iErrCode = GetLastError();
-				switch((DriveType)dd)
+				switch((DriveType)iDriveType)
 				{
 					case DriveType.DRIVE_REMOVABLE:
 						
 						// The list is cleared at the start of each call, so a drive is listed once.
-						m_RemovableDisks.Add(s2);
+						m_RemovableDisks.Add(sDrive);
 						
 							break;
 					case DriveType.DRIVE_FIXED:
@@ -276,13 +279,13 @@ namespace fendato
 						// drive takes its place.
 						if(m_BackupDiskFreeSpace == 0)
 						{
-							m_BackupDisk = s2;
-							m_BackupDiskFreeSpace = getDiskFreeSpace(s2);
+							m_BackupDisk = sDrive;
+							m_BackupDiskFreeSpace = getDiskFreeSpace(sDrive);
 						}
-						else if(getDiskFreeSpace(s2) > m_BackupDiskFreeSpace)
+						else if(getDiskFreeSpace(sDrive) > m_BackupDiskFreeSpace)
 						{
-								m_BackupDisk = s2;							
-								m_BackupDiskFreeSpace = getDiskFreeSpace(s2);
+								m_BackupDisk = sDrive;							
+								m_BackupDiskFreeSpace = getDiskFreeSpace(sDrive);
 						}
 							break;
 				}

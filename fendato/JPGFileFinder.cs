@@ -58,7 +58,7 @@ namespace fendato
 		{
 			int len = 16, buff_size = 256;
 			int found = 0;
-			byte[] readBytes = new byte [buff_size];
+			byte[] readBytes;
 			long maxImageSize =  40960 * 1024;
 	
 			// Begin one byte past the current position; it is only a lower bound for the scan
@@ -243,15 +243,7 @@ namespace fendato
 			m_objBR = new BinaryReader(m_objFS);
 			while( m_objFS.Length > m_objFS.Position &&  STOP_SEARCH != m_SearchStatus)
 			{
-				try 
-				{
-					found = locateImageFile(lImageSize, m_objFS);
-				}
-				catch(UserExceptions.UserExceptions ue)
-				{
-					throw ue;
-					
-				}
+				found = locateImageFile(lImageSize, m_objFS);
 				if(found > 0)
 				{
 					// A start offset already in m_alImageBeginList is skipped by jumping to its
@@ -292,8 +284,7 @@ namespace fendato
 					m_objFS.Position = m_lImageBegin;
 					// Cast to int, so a span of 2 GB or more would overflow here.
 					int iImageSize = (int)(m_lImageEnd - m_lImageBegin);
-					byte[] buff = new byte[iImageSize];
-					buff = m_objBR.ReadBytes(iImageSize);
+					byte[] buff = m_objBR.ReadBytes(iImageSize);
 					Image bmp;
 					MemoryStream memStream = new MemoryStream(buff);
 					try
@@ -306,7 +297,7 @@ namespace fendato
 						int heightOfImage = bmp.Height;
 						// Keep the aspect ratio at a width of 120. For example, 640x480 gives
 						// 120x90.
-						Image bmp120 = (Bitmap)bmp.GetThumbnailImage(120, 120*heightOfImage/widthOfImage, null, System.IntPtr.Zero);
+						Image bmp120 = bmp.GetThumbnailImage(120, 120*heightOfImage/widthOfImage, null, System.IntPtr.Zero);
 						RecoveredImage objRI = new RecoveredImage();
 						objRI.m_objImage = bmp120;
 						objRI.m_strExt = s;
@@ -316,9 +307,8 @@ namespace fendato
 						
 						iImageNum ++;
 					}
-					catch(Exception e)
+					catch(Exception)
 					{
-						e.ToString();
 						// Bytes that do not decode are dropped silently, and the scan goes on from
 						// after the data just read.
 						continue;
@@ -376,12 +366,11 @@ namespace fendato
 			long[] posInDIFile = (long[])m_alImagePosList[iIdx];
 		
 			long imageSize = posInDIFile[1] - posInDIFile[0];
-			byte[] buff = new Byte[imageSize];	
-			FileStream m_objFS = new FileStream(m_DiskImageFileName, FileMode.Open, FileAccess.Read, FileShare.Read);
-			BinaryReader objBR = new BinaryReader(m_objFS);
-			m_objFS.Position = posInDIFile[0];
+			FileStream objFS = new FileStream(m_DiskImageFileName, FileMode.Open, FileAccess.Read, FileShare.Read);
+			BinaryReader objBR = new BinaryReader(objFS);
+			objFS.Position = posInDIFile[0];
 			
-				buff = objBR.ReadBytes((int)imageSize);
+			byte[] buff = objBR.ReadBytes((int)imageSize);
 			
 			Image pic;
 			MemoryStream memStream = new MemoryStream(buff);
@@ -389,13 +378,12 @@ namespace fendato
 			{
 				pic = Image.FromStream(memStream);
 			}
-			catch(Exception e)
+			catch(Exception)
 			{
-				e.Message.ToString();
 				return null;
 			}
 		
-			m_objFS.Close();
+			objFS.Close();
 			objBR.Close();	
 			return pic;
 		

@@ -137,7 +137,7 @@ namespace fendato
 
     public String[] getRemovableDisks()
     {
-      return (m_Disk_Info.getRemovableDisks());
+      return m_Disk_Info.getRemovableDisks();
 
     }
 
@@ -177,8 +177,7 @@ namespace fendato
       OnStatusUpdateEvent("Searching for images...");
 
       m_objFA.initiateAnalyzer(strImgName);
-      BootInfo objBootInfo = new BootInfo();
-      objBootInfo = m_objFA.readBootInfo();
+      BootInfo objBootInfo = m_objFA.readBootInfo();
       iRet = 0;
 
       // Only a boot sector with a sector count (either the 16-bit or 32-bit field) and a nonzero
@@ -468,12 +467,12 @@ namespace fendato
     public Image readFullImage(int iIdx)
     {
       int iFATImgCnt = m_objFA.getImageCount();
-      int iPOCLImgCnt = m_objJPGFF.getImageCount();
+      int iRawImgCnt = m_objJPGFF.getImageCount();
 
       if (iFATImgCnt > iIdx)
         return m_objFA.readImageFromDIFile(iIdx);
       else
-        if (iIdx < (iFATImgCnt + iPOCLImgCnt))
+        if (iIdx < (iFATImgCnt + iRawImgCnt))
         return m_objJPGFF.readImageFromDIFile(iIdx - iFATImgCnt);
       else
         return null;
