@@ -155,15 +155,14 @@ namespace torveren
 
         public void loadImage(Image img)
         {
-            Image oMyImage = img;
             if (false == m_bLicensedKey)
             {
                 // Tag must be set while unlicensed, since ToString on a null Tag throws. A Tag of
                 // "0" leaves the picture unmarked.
                 if (this.Tag.ToString() != "0")
-                    addWaterMark(oMyImage);
+                    addWaterMark(img);
             }
-            pbxMain.Image = oMyImage;
+            pbxMain.Image = img;
         }
 
         internal static void addWaterMark(Image img)
@@ -180,11 +179,7 @@ namespace torveren
             // well. Graphics.FromImage throws for indexed pixel formats.
             Graphics graph = Graphics.FromImage(img);
 
-            Color c1;
-            c1 = new Color();
-            c1 = Color.White;
-            Pen blackPen = new Pen(c1);
-            SolidBrush sb = new SolidBrush(c1);
+            SolidBrush sb = new SolidBrush(Color.White);
 
             //Set the suitable font for Message 1
             int width = img.Width;

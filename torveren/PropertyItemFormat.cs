@@ -1479,10 +1479,7 @@ namespace torveren
 					bFormatted = false;
 					break;
 			}
-			if (bFormatted)
-				return true;
-			else 
-				return false;
+			return bFormatted;
 		}
 
 		/// <summary>

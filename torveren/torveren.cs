@@ -279,24 +279,24 @@ namespace torveren
 
 		private void resizeControl()
 		{
-			lblImageName.Top = Height - lblImageName.Height - 3;
-			lblImageName.Left = 3;
-			lblImageName.Width = Width - 6;
+			lblImageName.Top = Height - lblImageName.Height - m_intMaxPaddingWidth;
+			lblImageName.Left = m_intMaxPaddingWidth;
+			lblImageName.Width = Width - 2 * m_intMaxPaddingWidth;
 
-			pbxThumbnail.Top = 3;
-			pbxThumbnail.Left = 3;
-			pbxThumbnail.Width = Width - 6;
+			pbxThumbnail.Top = m_intMaxPaddingWidth;
+			pbxThumbnail.Left = m_intMaxPaddingWidth;
+			pbxThumbnail.Width = Width - 2 * m_intMaxPaddingWidth;
 			// Area left between the 3-pixel top margin, the 3-pixel gap above the caption, the
 			// caption, and the 3-pixel bottom margin.
-			pbxThumbnail.Height = Height - pbxThumbnail.Top - 3 - 3 - lblImageName.Height;
+			pbxThumbnail.Height = Height - pbxThumbnail.Top - m_intMaxPaddingWidth - m_intMaxPaddingWidth - lblImageName.Height;
 
 			// Uses the check box width for the inset; both boxes are set to about 16 pixels, so
 			// the icon ends 3 pixels from the right edge.
-			pbxInfo.Left = Width - pbxCheckBox.Width - 3;
-			pbxInfo.Top = 3;
+			pbxInfo.Left = Width - pbxCheckBox.Width - m_intMaxPaddingWidth;
+			pbxInfo.Top = m_intMaxPaddingWidth;
 
-			pbxCheckBox.Left = 3;
-			pbxCheckBox.Top = 3;
+			pbxCheckBox.Left = m_intMaxPaddingWidth;
+			pbxCheckBox.Top = m_intMaxPaddingWidth;
 
 			lblSelect.Top = pbxCheckBox.Top;
 			lblSelect.Left = pbxCheckBox.Left + pbxCheckBox.Width;
@@ -359,9 +359,8 @@ namespace torveren
 					m_ImageEnlarged = newImage;
 				}
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
-				ex.Equals(null);
 			}
 		}
 
@@ -381,11 +380,11 @@ namespace torveren
 			intGridWidth = lblImageName.Width;
 			if (lblImageName.Height == 0)
 			{
-				intGridHeight = Height - 6;
+				intGridHeight = Height - 2 * m_intMaxPaddingWidth;
 			}
 			else
 			{
-				intGridHeight = Height - 9 - lblImageName.Height;
+				intGridHeight = Height - 3 * m_intMaxPaddingWidth - lblImageName.Height;
 			}
 			Image.GetThumbnailImageAbort myCallBack = new Image.GetThumbnailImageAbort(ThumbnailCallback);
             // Height over width, so a wide image gives a ratio below 1. Needs m_Image set; a zero
