@@ -204,8 +204,7 @@ namespace poButton
 		{
 			get
 			{
-				if(m_iNormalImageIndex == 3){return true;}
-				else{return false;}
+				return m_iNormalImageIndex == 3;
 			}
 			set
 			{

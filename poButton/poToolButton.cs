@@ -92,10 +92,8 @@ namespace poButton
 			if ((Image != null) && bMouseDown)
 			{
 				theImage = Image;
-				Point oPoint = new Point((Width-theImage.Width)/2,(Height-theImage.Height)/2);
-				// Image is redrawn 2px down and right while pressed; the first point is
-				// overwritten.
-				oPoint = new Point((Width-theImage.Width)/2+2,(Height-theImage.Height)/2+2);
+				// Image is redrawn 2px down and right while pressed.
+				Point oPoint = new Point((Width-theImage.Width)/2+2,(Height-theImage.Height)/2+2);
 				g.DrawImage(theImage, oPoint);
 			}
 		}
